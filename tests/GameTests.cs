@@ -16,6 +16,7 @@ namespace WindowsGame1.Tests
 	public class GameTests : IDisposable
 	{
 		const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
+		static readonly TimeSpan Frame = TimeSpan.FromMilliseconds(100);
 		readonly Game1 game = new Game1();
 		// MonoGame DesktopGL keeps the keys held down in this list, which each new game replaces.
 		readonly List<Keys> heldKeys = (List<Keys>)typeof(Keyboard)
@@ -28,13 +29,15 @@ namespace WindowsGame1.Tests
 
 		T Get<T>(string name) => (T)typeof(Game1).GetField(name, Private).GetValue(game);
 		void Set(string name, int value) => typeof(Game1).GetField(name, Private).SetValue(game, value);
+		// The character's left edge: the window's centre less half a sprite cell, plus Offset_X.
+		int LeftEdge() => 480 / 2 - 128 / 2 + Get<int>("Offset_X");
 
 		void Step(params Keys[] held)
 		{
 			heldKeys.Clear();
 			heldKeys.AddRange(held);
-			total += TimeSpan.FromMilliseconds(100);
-			GameTime time = new GameTime(total, TimeSpan.FromMilliseconds(100));
+			total += Frame;
+			GameTime time = new GameTime(total, Frame);
 			typeof(Game1).GetMethod("Update", Private).Invoke(game, new object[] { time });
 			typeof(Game1).GetMethod("Draw", Private).Invoke(game, new object[] { time });
 		}
@@ -106,9 +109,8 @@ namespace WindowsGame1.Tests
 			Assert.Equal(42, Get<int>("count"));
 			Assert.Equal(-100, Get<int>("Y1"));
 			Assert.Equal(MediaState.Stopped, MediaPlayer.State);
-			// The character's left edge is at 176 plus Offset_X.
 			Set("Y2", 290);
-			Set("X2", 176 + Get<int>("Offset_X") + 40);
+			Set("X2", LeftEdge() + 40);
 			Step();
 			Assert.Equal(62, Get<int>("count"));
 			Assert.Equal(-60, Get<int>("Y2"));
@@ -126,7 +128,8 @@ namespace WindowsGame1.Tests
 			Step(Keys.Right);
 			Set("speed1", 10);
 			Set("Y1", y);
-			Set("X1", 176 + Get<int>("Offset_X") + 2 + fromLeftEdge);
+			// The character walks 2 more pixels before the catch is checked.
+			Set("X1", LeftEdge() + 2 + fromLeftEdge);
 			Step();
 			Assert.Equal(caught ? 70 : 50, Get<int>("count"));
 		}
