@@ -229,7 +229,7 @@ namespace WindowsGame1
 			spriteBatch.Draw(mySpriteTexture, position, srcRect[Dir,Seq], Color.White);
             
 			// Setting Y to 0 with zero speed holds the food at the top behind the game-over
-			// screen.
+			// and win screens.
 			if(count<0)
 			{
 				speed1=0;
@@ -247,6 +247,9 @@ namespace WindowsGame1
 				speed1=0;
 				speed2=0;
 				speed3=0;
+				Y1=0;
+				Y2=0;
+				Y3=0;
 			spriteBatch.Draw(WinScreen, loseposition,Color.White);
 			}
 				spriteBatch.End();//結束spriteBatch的畫圖工作

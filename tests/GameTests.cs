@@ -150,9 +150,11 @@ namespace WindowsGame1.Tests
 			Assert.Equal(texture[0], drawn[0]);
 			if (shown == "myBGTexture") return;
 			Assert.Equal(0, Get<int>("speed1") + Get<int>("speed2") + Get<int>("speed3"));
-			int y1 = Get<int>("Y1");
-			Step();
-			Assert.Equal(count < 0 ? 0 : y1, Get<int>("Y1"));
+			// Pausing behind either screen draws new speeds each frame, yet the food stays at the top.
+			Step(Keys.Space);
+			for (int i = 0; i < 200; i++) Step();
+			Assert.Equal(0, Get<int>("Y1"));
+			Assert.Equal(count, Get<int>("count"));
 		}
 
 		// Game.Run ends its loop once Exit has set this flag.
