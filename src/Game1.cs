@@ -199,7 +199,6 @@ namespace WindowsGame1
 			#region BG
 			GraphicsDevice.Clear(Color.CornflowerBlue);
 			int screenWidth = graphics.GraphicsDevice.Viewport.Width;
-			int screenHeight = graphics.GraphicsDevice.Viewport.Height;
 			spriteBatch.Begin();
 			
 			for (int i =-1; i <= screenWidth / myBGTexture.Width + 1; i++)
