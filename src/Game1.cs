@@ -241,7 +241,7 @@ namespace WindowsGame1
 			}
 			// The win threshold equals the backbuffer width, so the bar is full when it spans the
 			// screen.
-			if(count>=480)
+			if(count>=graphics.PreferredBackBufferWidth)
 			{
 				speed1=0;
 				speed2=0;
