@@ -219,7 +219,7 @@ namespace WindowsGame1
 			Vector2 position1 = new Vector2(X1,Y1);
 			Vector2 position2 = new Vector2(X2,Y2);
 			Vector2 position3 = new Vector2(X3,Y3);
-			Vector2 loseposition= new Vector2(0,0);
+			Vector2 screenPosition= new Vector2(0,0);
 			Rectangle barposition = new Rectangle(0,0,count,20);
 			spriteBatch.Draw(BarTexture, barposition, Color.White);
 			spriteBatch.Draw(foodTexture , position1, Color.White);
@@ -237,7 +237,7 @@ namespace WindowsGame1
 				Y1=0;
 				Y2=0;
 				Y3=0;
-				spriteBatch.Draw(LoseScreen, loseposition, Color.White);
+				spriteBatch.Draw(LoseScreen, screenPosition, Color.White);
 			}
 			// The win threshold equals the backbuffer width, so the bar is full when it spans the
 			// screen.
@@ -249,7 +249,7 @@ namespace WindowsGame1
 				Y1=0;
 				Y2=0;
 				Y3=0;
-			spriteBatch.Draw(WinScreen, loseposition,Color.White);
+			spriteBatch.Draw(WinScreen, screenPosition,Color.White);
 			}
 				spriteBatch.End();//結束spriteBatch的畫圖工作
 				base.Draw(gameTime);
